@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace SecondLanguage {
+	// The entries, header and plural rule shared by the .mo and .po forms.
+	public abstract class GettextTranslation : Translation {
+		const string DefaultHeader = "Content-Type: text/plain; charset=utf-8\nContent-Transfer-Encoding: 8bit\nPlural-Forms: nplurals=2; plural=(n != 1);\n";
+		readonly OrderedDictionary<GettextKey, string[]> Entries = new OrderedDictionary<GettextKey, string[]>();
+		Encoding TextEncoding;
+		GettextPluralConverterFunc PluralConverter;
+		bool IsReadOnly;
+
+		protected GettextTranslation() {
+			Clear();
+		}
+
+		public Encoding Encoding {
+			get { return TextEncoding; }
+			set { SetHeader("Content-Type", "text/plain; charset=" + value.WebName); }
+		}
+
+		public void Clear() {
+			CheckWritable();
+			Entries.Clear();
+			SetString("", DefaultHeader);
+		}
+
+		public void MakeReadOnly() {
+			IsReadOnly = true;
+		}
+
+		protected void CheckWritable() {
+			if (IsReadOnly) {
+				throw new InvalidOperationException("The translation is read-only.");
+			}
+		}
+
+		public IEnumerable<KeyValuePair<GettextKey, string[]>> GetGettextKeys() {
+			return Entries;
+		}
+
+		// Setting an existing key keeps its place.
+		protected void Set(GettextKey Key, string[] Values) {
+			CheckWritable();
+			int Index = Entries.IndexOf(Key);
+			if (Index < 0) {
+				Entries.Add(Key, Values);
+			} else {
+				Entries.SetAt(Index, Key, Values);
+			}
+			if (Key.ID == "" && Key.Context == null) {
+				ReadHeader();
+			}
+		}
+
+		void ReadHeader() {
+			string ContentType = GetHeader("Content-Type") ?? "";
+			int Charset = ContentType.IndexOf("charset=");
+			TextEncoding = Charset < 0 ? Encoding.UTF8 : Encoding.GetEncoding(ContentType.Substring(Charset + 8).Trim());
+			int NumPlurals;
+			GettextPluralParser.Parse(GetHeader("Plural-Forms") ?? "nplurals=2; plural=(n != 1);", out NumPlurals, out PluralConverter);
+		}
+
+		static int FindHeader(string[] Lines, string Name) {
+			for (int I = 0; I < Lines.Length; I++) {
+				int Colon = Lines[I].IndexOf(':');
+				if (Colon > 0 && Lines[I].Substring(0, Colon).Trim() == Name) {
+					return I;
+				}
+			}
+			return -1;
+		}
+
+		public string GetHeader(string Name) {
+			string[] Lines = Entries[""][0].Split('\n');
+			int Index = FindHeader(Lines, Name);
+			return Index < 0 ? null : Lines[Index].Substring(Lines[Index].IndexOf(':') + 1).Trim();
+		}
+
+		public void SetHeader(string Name, string Value) {
+			List<string> Lines = new List<string>(Entries[""][0].TrimEnd('\n').Split('\n'));
+			int Index = FindHeader(Lines.ToArray(), Name);
+			if (Index < 0) {
+				Lines.Add(Name + ": " + Value);
+			} else {
+				Lines[Index] = Name + ": " + Value;
+			}
+			SetString("", string.Join("\n", Lines) + "\n");
+		}
+
+		public int GetPluralIndex(long N) {
+			return PluralConverter(N);
+		}
+
+		// An empty string is no translation, as in gettext.
+		static string Translated(string[] Values, int Index) {
+			return Values != null && Index >= 0 && Index < Values.Length && Values[Index] != "" ? Values[Index] : null;
+		}
+
+		string[] Find(string ID, string Context) {
+			string[] Values;
+			Entries.TryGetValue(new GettextKey(ID, null, Context), out Values);
+			return Values;
+		}
+
+		public override string GetString(string ID, string Context = null) {
+			return Translated(Find(ID, Context), 0);
+		}
+
+		public string GetPluralStringByIndex(string ID, string IDPlural, int Index, string Context = null) {
+			return Translated(Find(ID, Context), Index);
+		}
+
+		public override string GetPluralString(string ID, string IDPlural, long N, string Context = null) {
+			return GetPluralStringByIndex(ID, IDPlural, GetPluralIndex(N), Context);
+		}
+
+		public override void SetString(string ID, string Value, string Context = null) {
+			Set(new GettextKey(ID, null, Context), new string[] { Value });
+		}
+
+		public void SetPluralString(string ID, string IDPlural, string[] Values, string Context = null) {
+			Set(new GettextKey(ID, IDPlural, Context), Values);
+		}
+	}
+}
