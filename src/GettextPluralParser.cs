@@ -31,9 +31,7 @@ namespace SecondLanguage {
 
 			public Func<long, long> Parse() {
 				Func<long, long> Expression = Conditional();
-				if (Position < Tokens.Count) {
-					throw new FormatException("Unexpected '" + Tokens[Position] + "' in plural expression");
-				}
+				Expect(null);
 				return Expression;
 			}
 
@@ -43,16 +41,18 @@ namespace SecondLanguage {
 
 			string Next() {
 				string Token = Peek();
-				if (Token == null) {
-					throw new FormatException("Plural expression ends too soon");
-				}
 				Position++;
 				return Token;
 			}
 
+			static FormatException Unexpected(string Token) {
+				return new FormatException("Unexpected " + (Token ?? "end") + " in plural expression");
+			}
+
 			void Expect(string Token) {
-				if (Next() != Token) {
-					throw new FormatException("Expected '" + Token + "' in plural expression");
+				string Found = Next();
+				if (Found != Token) {
+					throw Unexpected(Found);
 				}
 			}
 
@@ -114,7 +114,7 @@ namespace SecondLanguage {
 				}
 				long Value;
 				if (!long.TryParse(Token, out Value)) {
-					throw new FormatException("Unexpected '" + Token + "' in plural expression");
+					throw Unexpected(Token);
 				}
 				return N => Value;
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SecondLanguage {
 	// The entries, header and plural rule shared by the .mo and .po forms.
@@ -62,31 +63,19 @@ namespace SecondLanguage {
 			GettextPluralParser.Parse(GetHeader("Plural-Forms") ?? "nplurals=2; plural=(n != 1);", out NumPlurals, out PluralConverter);
 		}
 
-		static int FindHeader(string[] Lines, string Name) {
-			for (int I = 0; I < Lines.Length; I++) {
-				int Colon = Lines[I].IndexOf(':');
-				if (Colon > 0 && Lines[I].Substring(0, Colon).Trim() == Name) {
-					return I;
-				}
-			}
-			return -1;
+		Match HeaderLine(string Name) {
+			return Regex.Match(Entries[""][0], "^" + Regex.Escape(Name) + ":(.*)$", RegexOptions.Multiline);
 		}
 
 		public string GetHeader(string Name) {
-			string[] Lines = Entries[""][0].Split('\n');
-			int Index = FindHeader(Lines, Name);
-			return Index < 0 ? null : Lines[Index].Substring(Lines[Index].IndexOf(':') + 1).Trim();
+			Match Line = HeaderLine(Name);
+			return Line.Success ? Line.Groups[1].Value.Trim() : null;
 		}
 
 		public void SetHeader(string Name, string Value) {
-			List<string> Lines = new List<string>(Entries[""][0].TrimEnd('\n').Split('\n'));
-			int Index = FindHeader(Lines.ToArray(), Name);
-			if (Index < 0) {
-				Lines.Add(Name + ": " + Value);
-			} else {
-				Lines[Index] = Name + ": " + Value;
-			}
-			SetString("", string.Join("\n", Lines) + "\n");
+			string Header = Entries[""][0], NewLine = Name + ": " + Value;
+			Match Line = HeaderLine(Name);
+			SetString("", Line.Success ? Header.Remove(Line.Index, Line.Length).Insert(Line.Index, NewLine) : Header.TrimEnd('\n') + "\n" + NewLine + "\n");
 		}
 
 		public int GetPluralIndex(long N) {

@@ -20,7 +20,7 @@ namespace SecondLanguage {
 				}
 				Match Match = Directive.Match(Format, I);
 				if (!Match.Success) {
-					throw new FormatException("Bad printf directive at " + I + " in: " + Format);
+					throw new FormatException("Bad printf directive in: " + Format);
 				}
 				I += Match.Length - 1;
 				char Conversion = Match.Groups[5].Value[0];
@@ -28,40 +28,29 @@ namespace SecondLanguage {
 					Result.Append('%');
 					continue;
 				}
-				string Flags = Match.Groups[2].Value, WidthText = Match.Groups[3].Value, PrecisionText = Match.Groups[4].Value;
+				string Flags = Match.Groups[2].Value;
 				// A negative width left-justifies, and the '-' flag flips its sign.
-				int Width = WidthText == "*" ? Convert.ToInt32(Argument(Args, NextArgument++)) : WidthText == "" ? 0 : int.Parse(WidthText);
-				if (Flags.Contains('-')) {
-					Width = -Width;
-				}
-				int Precision = !Match.Groups[4].Success ? -1 : PrecisionText == "*" ? Convert.ToInt32(Argument(Args, NextArgument++)) : PrecisionText == "" ? 0 : int.Parse(PrecisionText);
-				object Value = Match.Groups[1].Success ? Argument(Args, int.Parse(Match.Groups[1].Value) - 1) : Argument(Args, NextArgument++);
+				int Width = Amount(Match.Groups[3].Value, Args, ref NextArgument) * (Flags.Contains('-') ? -1 : 1);
+				int Precision = Match.Groups[4].Success ? Amount(Match.Groups[4].Value, Args, ref NextArgument) : -1;
+				object Value = Argument(Args, Match.Groups[1].Success ? int.Parse(Match.Groups[1].Value) - 1 : NextArgument++);
 
-				bool Negative = false, Floating = "fFeEgG".Contains(Conversion);
+				bool Integral = "diuoxX".Contains(Conversion), Floating = "fFeEgG".Contains(Conversion), Signed = !"uoxXcs".Contains(Conversion), Negative = false;
 				string Text;
-				if (Conversion == 'd' || Conversion == 'i') {
-					long Integer = Convert.ToInt64(Value, Invariant);
-					Negative = Integer < 0;
-					Text = unchecked((ulong) (Negative ? -Integer : Integer)).ToString();
-				} else if ("uoxX".Contains(Conversion)) {
-					ulong Unsigned = Value is ulong ? (ulong) Value : unchecked((ulong) Convert.ToInt64(Value, Invariant));
-					Text = Conversion == 'o' ? Convert.ToString((long) Unsigned, 8) : Unsigned.ToString(Conversion == 'u' ? "D" : Conversion.ToString());
-				} else if (Conversion == 'c') {
-					Text = Convert.ToChar(Value, Invariant).ToString();
-				} else if (Conversion == 's') {
-					Text = Convert.ToString(Value, Invariant);
-					if (Precision >= 0 && Precision < Text.Length) {
-						Text = Text.Substring(0, Precision);
-					}
-				} else {
+				if (Integral) {
+					ulong Integer = Value is ulong ? (ulong) Value : unchecked((ulong) Convert.ToInt64(Value, Invariant));
+					Negative = Signed && (long) Integer < 0;
+					Integer = Negative ? unchecked(0 - Integer) : Integer;
+					// For integers the precision is the least number of digits.
+					Text = (Conversion == 'o' ? Convert.ToString((long) Integer, 8) : Integer.ToString("xX".Contains(Conversion) ? Conversion.ToString() : "D")).PadLeft(Math.Max(Precision, 0), '0');
+				} else if (Floating) {
 					double Number = Convert.ToDouble(Value, Invariant);
 					Negative = double.IsNegative(Number);
 					Text = Float(Math.Abs(Number), Conversion, Precision < 0 ? 6 : Precision);
-				}
-				// For integers the precision is the least number of digits.
-				bool Integral = "diuoxX".Contains(Conversion), Signed = Floating || Conversion == 'd' || Conversion == 'i';
-				if (Integral) {
-					Text = Text.PadLeft(Math.Max(Precision, 0), '0');
+				} else if (Conversion == 'c') {
+					Text = Convert.ToChar(Value, Invariant).ToString();
+				} else {
+					Text = Convert.ToString(Value, Invariant);
+					Text = Precision >= 0 && Precision < Text.Length ? Text.Substring(0, Precision) : Text;
 				}
 				string Sign = Negative ? "-" : !Signed ? "" : Flags.Contains('+') ? "+" : Flags.Contains(' ') ? " " : "";
 				bool ZeroPad = Flags.Contains('0') && Width > 0 && (Floating || Integral && Precision < 0);
@@ -69,6 +58,11 @@ namespace SecondLanguage {
 				Result.Append(Width < 0 ? Text.PadRight(-Width) : Text.PadLeft(Width));
 			}
 			return Result.ToString();
+		}
+
+		// Digits, or '*' for the next argument.
+		static int Amount(string Text, object[] Args, ref int NextArgument) {
+			return Text == "*" ? Convert.ToInt32(Argument(Args, NextArgument++)) : Text == "" ? 0 : int.Parse(Text);
 		}
 
 		static object Argument(object[] Args, int Index) {
@@ -81,9 +75,6 @@ namespace SecondLanguage {
 		// %f, %e or %g of a number that is not negative.
 		static string Float(double Number, char Conversion, int Precision) {
 			char Lower = char.ToLowerInvariant(Conversion);
-			if (!double.IsFinite(Number)) {
-				return Lower == Conversion ? (double.IsNaN(Number) ? "nan" : "inf") : (double.IsNaN(Number) ? "NAN" : "INF");
-			}
 			if (Lower == 'g') {
 				Precision = Math.Max(Precision, 1) - 1;
 			}
