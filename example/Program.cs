@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 
 namespace SecondLanguage.Example {
-	// dotnet run --project example -- <folder> <culture> <message> [<plural message> <n>]
 	internal static class Program {
 		static int Main(string[] Args) {
 			if (Args.Length != 3 && Args.Length != 5) {

@@ -15,7 +15,7 @@ namespace SecondLanguage {
 		}
 
 		public override int GetHashCode() {
-			return (ID ?? "").GetHashCode() ^ (Context == null ? 0 : Context.GetHashCode() + 1);
+			return (ID + "\u0004" + Context).GetHashCode();
 		}
 
 		public static implicit operator GettextKey(string ID) {

@@ -124,5 +124,23 @@ namespace SecondLanguage.Tests {
 			Assert.AreEqual("Y", d["B"][0]);
 			Assert.AreEqual("Z", d["C"][0]);
 		}
+
+		[Test]
+		public void LoadSaveMsgfmtBigEndian() {
+			// msgfmt --endianness=big of a Latin-1 .po with a context and a plural, then the same --no-hash.
+			byte[] Msgfmt = Convert.FromBase64String("lQQS3gAAAAAAAAADAAAAHAAAADQAAAAFAAAATAAAAAAAAABgAAAAAwAAAGEAAAAEAAAAZQAAAFMAAABqAAAAAQAAAL4AAAAEAAAAwAAAAAEAAAADAAAAAAAAAAIAAAAAAGMEQQB4AHhzAENvbnRlbnQtVHlwZTogdGV4dC9wbGFpbjsgY2hhcnNldD1JU08tODg1OS0xClBsdXJhbC1Gb3JtczogbnBsdXJhbHM9MjsgcGx1cmFsPW4+MTsKAOkAeQB5cwA=");
+			string NoHash = "lQQS3gAAAAAAAAADAAAAHAAAADQAAAAAAAAATAAAAAAAAABMAAAAAwAAAE0AAAAEAAAAUQAAAFMAAABWAAAAAQAAAKoAAAAEAAAArABjBEEAeAB4cwBDb250ZW50LVR5cGU6IHRleHQvcGxhaW47IGNoYXJzZXQ9SVNPLTg4NTktMQpQbHVyYWwtRm9ybXM6IG5wbHVyYWxzPTI7IHBsdXJhbD1uPjE7CgDpAHkAeXMA";
+			GettextMOTranslation mo = new GettextMOTranslation();
+			mo.Load(Msgfmt);
+
+			Assert.IsFalse(mo.IsLittleEndian);
+			Assert.AreEqual("\u00e9", mo.GetString("A", "c"));
+			Assert.AreEqual("y", mo.GetPluralString("x", "xs", 1));
+			Assert.AreEqual("ys", mo.GetPluralString("x", "xs", 2));
+			Assert.AreEqual(NoHash, Convert.ToBase64String(mo.Save()));
+
+			Assert.Throws<FormatException>(() => mo.Load(new byte[] { 1, 2, 3, 4 }));
+			Assert.Throws<FormatException>(() => mo.Load(new ArraySegment<byte>(Msgfmt, 0, Msgfmt.Length - 2).ToArray()));
+		}
 	}
 }

@@ -106,5 +106,43 @@ namespace SecondLanguage.Tests {
 			};
 			Assert.AreEqual(Expected, mo.GetGettextKeys().Where(x => x.Key.ID != "").Select(x => x.Value[0]).ToArray()); // All the items in order with no duplicates
 		}
+
+		[Test]
+		public void LoadGnuText() {
+			string Text = @"# Comment
+				#, fuzzy
+				msgid """"
+				msgstr """"
+				""Content-Type: text/plain; charset=ISO-8859-1\n""
+				""Plural-Forms: nplurals=3; plural=n==1 ? 0 : n==2 ? 1 : 2;\n""
+
+				msgctxt ""menu""
+				msgid ""Open""
+				msgstr ""Öff""
+				""nen \""\t\\\n""
+
+				#: a.c:1
+				msgid ""Old""
+				msgstr """"
+
+				msgid ""%d file""
+				msgid_plural ""%d files""
+				msgstr[0] ""A""
+				msgstr[1] ""B""
+				msgstr[2] ""C""
+				#~ msgid ""Gone""";
+			var po = new GettextPOTranslation();
+			((TranslationInterface) po).Load(Encoding.Latin1.GetBytes(Text));
+			var po2 = new GettextPOTranslation();
+			((TranslationInterface) po2).Load(((TranslationInterface) po).Save());
+
+			foreach (var Translation in new TranslationInterface[] { po, po2 }) {
+				Assert.AreEqual("Öffnen \"\t\\\n", Translation.GetString("Open", "menu"));
+				Assert.AreEqual(null, Translation.GetString("Old"));
+				Assert.AreEqual("C", Translation.GetPluralString("%d file", "%d files", 5));
+			}
+			Assert.AreEqual(Encoding.Latin1, po2.Encoding);
+			Assert.Throws<System.FormatException>(() => po.Load(Encoding.UTF8.GetBytes("msgstr B")));
+		}
 	}
 }

@@ -28,5 +28,17 @@ namespace SecondLanguage.Tests {
 			Assert.AreEqual(1, PluralConverter(132));
 			Assert.AreEqual(2, PluralConverter(112));
 		}
+
+		[Test]
+		public void PrecedenceAndOtherErrors() {
+			int NumPlurals;
+			GettextPluralConverterFunc PluralConverter;
+
+			GettextPluralParser.Parse("nplurals=2; plural=1 + 2 * 3 == 7 && !0 - -1 < 3 || 0", out NumPlurals, out PluralConverter);
+			Assert.AreEqual(1, PluralConverter(0));
+
+			Assert.Throws<FormatException>(() => GettextPluralParser.Parse("nplurals=2; plural=(n != 1;", out NumPlurals, out PluralConverter));
+			Assert.Throws<FormatException>(() => GettextPluralParser.Parse("nplurals=2; plural=n & 1;", out NumPlurals, out PluralConverter));
+		}
 	}
 }

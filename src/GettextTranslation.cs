@@ -6,7 +6,8 @@ using System.Text.RegularExpressions;
 namespace SecondLanguage {
 	// The entries, header and plural rule shared by the .mo and .po forms.
 	public abstract class GettextTranslation : Translation {
-		const string DefaultHeader = "Content-Type: text/plain; charset=utf-8\nContent-Transfer-Encoding: 8bit\nPlural-Forms: nplurals=2; plural=(n != 1);\n";
+		const string DefaultPluralForms = "nplurals=2; plural=(n != 1);";
+		const string DefaultHeader = "Content-Type: text/plain; charset=utf-8\nContent-Transfer-Encoding: 8bit\nPlural-Forms: " + DefaultPluralForms + "\n";
 		readonly OrderedDictionary<GettextKey, string[]> Entries = new OrderedDictionary<GettextKey, string[]>();
 		Encoding TextEncoding;
 		GettextPluralConverterFunc PluralConverter;
@@ -60,7 +61,7 @@ namespace SecondLanguage {
 			int Charset = ContentType.IndexOf("charset=");
 			TextEncoding = Charset < 0 ? Encoding.UTF8 : Encoding.GetEncoding(ContentType.Substring(Charset + 8).Trim());
 			int NumPlurals;
-			GettextPluralParser.Parse(GetHeader("Plural-Forms") ?? "nplurals=2; plural=(n != 1);", out NumPlurals, out PluralConverter);
+			GettextPluralParser.Parse(GetHeader("Plural-Forms") ?? DefaultPluralForms, out NumPlurals, out PluralConverter);
 		}
 
 		Match HeaderLine(string Name) {
@@ -83,22 +84,18 @@ namespace SecondLanguage {
 		}
 
 		// An empty string is no translation, as in gettext.
-		static string Translated(string[] Values, int Index) {
+		string Translated(string ID, string Context, int Index) {
+			string[] Values;
+			Entries.TryGetValue(new GettextKey(ID, null, Context), out Values);
 			return Values != null && Index >= 0 && Index < Values.Length && Values[Index] != "" ? Values[Index] : null;
 		}
 
-		string[] Find(string ID, string Context) {
-			string[] Values;
-			Entries.TryGetValue(new GettextKey(ID, null, Context), out Values);
-			return Values;
-		}
-
 		public override string GetString(string ID, string Context = null) {
-			return Translated(Find(ID, Context), 0);
+			return Translated(ID, Context, 0);
 		}
 
 		public string GetPluralStringByIndex(string ID, string IDPlural, int Index, string Context = null) {
-			return Translated(Find(ID, Context), Index);
+			return Translated(ID, Context, Index);
 		}
 
 		public override string GetPluralString(string ID, string IDPlural, long N, string Context = null) {

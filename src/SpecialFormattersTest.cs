@@ -56,5 +56,14 @@ namespace SecondLanguage.Tests {
 			Assert.AreEqual("7FFF", Formatter("%X", 32767));
 			Assert.AreEqual("ff", Formatter("%x", 255));
 		}
+
+		[Test]
+		public void ConversionsAndErrors() {
+			TranslatorFormatCallback Formatter = SpecialFormatters.C;
+
+			Assert.AreEqual("1.234568e+04 1e-05 1.23457e+08 100% 7 files +5 z", Formatter("%e %g %g %d%% %ld files %+d %c", 12345.678, 0.00001, 123456789.0, 100, 7L, 5, 'z'));
+			Assert.Throws<System.FormatException>(() => Formatter("%d"));
+			Assert.Throws<System.FormatException>(() => Formatter("%y", 1));
+		}
 	}
 }

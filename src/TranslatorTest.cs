@@ -147,5 +147,24 @@ namespace SecondLanguage.Tests {
 
 			Assert.AreEqual("C", T["A"]);
 		}
+
+		[Test]
+		public void ParentPluralsAndFormatter() {
+			GettextPOTranslation po = new GettextPOTranslation();
+			po.SetString("A", "");
+			po.SetPluralString("%d file", "%d files", new string[] { "%d Datei", "%d Dateien" });
+			GettextPOTranslation po2 = new GettextPOTranslation();
+			po2.SetString("A", "B");
+
+			Translator T = new Translator();
+			T.Parent = new Translator();
+			T.Parent.RegisterTranslation(po2);
+			T.RegisterTranslation(po);
+			T.Formatter = SpecialFormatters.C;
+
+			Assert.AreEqual("B", T["A"]);
+			Assert.AreEqual("1 Datei", T.TranslatePlural("%d file", "%d files", 1, 1));
+			Assert.AreEqual("5 Dateien", T.TranslatePlural("%d file", "%d files", 5, 5));
+		}
 	}
 }
