@@ -54,19 +54,21 @@ namespace SecondLanguage {
 			Writer.Write(LittleEndian ? Value : BinaryPrimitives.ReverseEndianness(Value));
 		}
 
-		uint Read(byte[] Data, long Offset) {
-			if (Offset + 4 > Data.Length) {
+		static void CheckLength(byte[] Data, long End) {
+			if (End > Data.Length) {
 				throw new FormatException("The .mo data is cut short.");
 			}
+		}
+
+		uint Read(byte[] Data, long Offset) {
+			CheckLength(Data, Offset + 4);
 			Span<byte> Bytes = Data.AsSpan((int) Offset);
 			return LittleEndian ? BinaryPrimitives.ReadUInt32LittleEndian(Bytes) : BinaryPrimitives.ReadUInt32BigEndian(Bytes);
 		}
 
 		string ReadString(byte[] Data, long Table, long Index) {
 			long Length = Read(Data, Table + 8 * Index), Offset = Read(Data, Table + 8 * Index + 4);
-			if (Offset + Length > Data.Length) {
-				throw new FormatException("The .mo data is cut short.");
-			}
+			CheckLength(Data, Offset + Length);
 			return Encoding.GetString(Data, (int) Offset, (int) Length);
 		}
 
