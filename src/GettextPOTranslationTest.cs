@@ -1,7 +1,6 @@
 using NUnit.Framework;
 using System.Linq;
 using System.Text;
-using TranslationInterface = SecondLanguage.Translation;
 
 namespace SecondLanguage.Tests {
 	[TestFixture]
@@ -20,10 +19,10 @@ namespace SecondLanguage.Tests {
 		[Test]
 		public void SaveLoadDefaults() {
 			var mo = new GettextPOTranslation();
-			var data = ((TranslationInterface) mo).Save();
+			var data = mo.Save();
 
 			var mo2 = new GettextPOTranslation();
-			((TranslationInterface) mo2).Load(data);
+			mo2.Load(data);
 
 			Assert.AreEqual(mo.ToString(), mo2.ToString());
 		}
@@ -31,59 +30,59 @@ namespace SecondLanguage.Tests {
 		[Test]
 		public void SaveLoadContexts() {
 			var mo = new GettextPOTranslation();
-			((TranslationInterface) mo).SetString("A", "B", "C");
-			((TranslationInterface) mo).SetString("A", "D");
+			mo.SetString("A", "B", "C");
+			mo.SetString("A", "D");
 
-			var data = ((TranslationInterface) mo).Save();
+			var data = mo.Save();
 			var mo2 = new GettextPOTranslation();
-			((TranslationInterface) mo2).Load(data);
+			mo2.Load(data);
 
-			Assert.AreEqual("B", ((TranslationInterface) mo).GetString("A", "C"));
-			Assert.AreEqual("D", ((TranslationInterface) mo).GetString("A"));
+			Assert.AreEqual("B", mo.GetString("A", "C"));
+			Assert.AreEqual("D", mo.GetString("A"));
 		}
 
 		[Test]
 		public void SaveLoadPlural() {
 			GettextPOTranslation mo = new GettextPOTranslation();
-			((GettextTranslation) mo).SetPluralString("A", "B", new string[] { "X", "Y" }, "C");
+			mo.SetPluralString("A", "B", new string[] { "X", "Y" }, "C");
 
-			var data = ((TranslationInterface) mo).Save();
+			var data = mo.Save();
 			var mo2 = new GettextPOTranslation();
-			((TranslationInterface) mo2).Load(data);
+			mo2.Load(data);
 
-			Assert.AreEqual("X", ((TranslationInterface) mo).GetPluralString("A", "B", 1, "C"));
-			Assert.AreEqual("Y", ((TranslationInterface) mo).GetPluralString("A", "B", 0, "C"));
-			Assert.AreEqual(null, ((TranslationInterface) mo).GetPluralString("A", "B", 1));
-			Assert.AreEqual(null, ((TranslationInterface) mo).GetPluralString("A", "B", 0));
+			Assert.AreEqual("X", mo.GetPluralString("A", "B", 1, "C"));
+			Assert.AreEqual("Y", mo.GetPluralString("A", "B", 0, "C"));
+			Assert.AreEqual(null, mo.GetPluralString("A", "B", 1));
+			Assert.AreEqual(null, mo.GetPluralString("A", "B", 0));
 
-			((GettextTranslation) mo2).SetPluralString("A", "B", new string[] { "U", "V" }, "C");
-			Assert.AreEqual("U", ((TranslationInterface) mo2).GetPluralString("A", "B", 1, "C"));
-			Assert.AreEqual("V", ((TranslationInterface) mo2).GetPluralString("A", "B", 0, "C"));
+			mo2.SetPluralString("A", "B", new string[] { "U", "V" }, "C");
+			Assert.AreEqual("U", mo2.GetPluralString("A", "B", 1, "C"));
+			Assert.AreEqual("V", mo2.GetPluralString("A", "B", 0, "C"));
 		}
 
 		[Test]
 		public void LossyASCII() {
 			var mo = new GettextPOTranslation();
-			((TranslationInterface) mo).SetString("T", "θ");
+			mo.SetString("T", "θ");
 
-			((GettextTranslation) mo).Encoding = Encoding.ASCII;
+			mo.Encoding = Encoding.ASCII;
 
-			var data = ((TranslationInterface) mo).Save();
+			var data = mo.Save();
 			var mo2 = new GettextPOTranslation();
-			((TranslationInterface) mo2).Load(data);
+			mo2.Load(data);
 
-			Assert.AreEqual("?", ((TranslationInterface) mo2).GetString("T"));
+			Assert.AreEqual("?", mo2.GetString("T"));
 		}
 
 		[Test]
 		public void GettextKeysAreKeptInAddOrderInPOFormat() {
 			GettextPOTranslation mo = new GettextPOTranslation();
-			((TranslationInterface) mo).SetString("F", "Z");
-			((TranslationInterface) mo).SetString("E", "Y");
-			((TranslationInterface) mo).SetString("D", "X");
-			((TranslationInterface) mo).SetString("C", "W");
-			((TranslationInterface) mo).SetString("B", "V");
-			((TranslationInterface) mo).SetString("A", "U");
+			mo.SetString("F", "Z");
+			mo.SetString("E", "Y");
+			mo.SetString("D", "X");
+			mo.SetString("C", "W");
+			mo.SetString("B", "V");
+			mo.SetString("A", "U");
 
 			var ExpectedHeaders = new string[] {
 				"",
@@ -132,11 +131,11 @@ namespace SecondLanguage.Tests {
 				msgstr[2] ""C""
 				#~ msgid ""Gone""";
 			var po = new GettextPOTranslation();
-			((TranslationInterface) po).Load(Encoding.Latin1.GetBytes(Text));
+			po.Load(Encoding.Latin1.GetBytes(Text));
 			var po2 = new GettextPOTranslation();
-			((TranslationInterface) po2).Load(((TranslationInterface) po).Save());
+			po2.Load(po.Save());
 
-			foreach (var Translation in new TranslationInterface[] { po, po2 }) {
+			foreach (var Translation in new[] { po, po2 }) {
 				Assert.AreEqual("Öffnen \"\t\\\n", Translation.GetString("Open", "menu"));
 				Assert.AreEqual(null, Translation.GetString("Old"));
 				Assert.AreEqual("C", Translation.GetPluralString("%d file", "%d files", 5));
