@@ -74,7 +74,7 @@ namespace SecondLanguage.Tests {
 		}
 
 		[Test]
-		public void RegisterTranslationsByCultureDefaultDirectory() {
+		public void RegisterTranslationsBySearchPatternDefaultDirectory() {
 			GettextPOTranslation po = new GettextPOTranslation();
 			po.SetString("A", "B");
 			po.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hello.po"));
